@@ -108,8 +108,9 @@ public class GameManagers : MonoBehaviour
         if (!endgame)
         {
             // Each chapter from 1 to 8 has its own cell, suit and stack counts. Only chapter 1
-            // sets Difficulty. Any other level value starts no deal and leaves the background
-            // unchanged.
+            // lowers Difficulty; the others deal full suits. Any other level value starts no deal
+            // and leaves the background unchanged.
+            FreeCellBehavior.Difficulty = 0;
             switch (instance.level)
             {
                 case 1:
@@ -253,7 +254,7 @@ public class GameManagers : MonoBehaviour
             case 2:
                 {
                     instance.countLevelsTwo++;
-                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsOne];
+                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsTwo];
                     PlayerPrefs.SetInt("openleveltwo", instance.countLevelsTwo);
                     PlayerPrefs.Save();
                     instance.countLevelsTwo = PlayerPrefs.GetInt("openleveltwo");
@@ -275,7 +276,7 @@ public class GameManagers : MonoBehaviour
             case 3:
                 {
                     instance.countLevelsThree++;
-                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsOne];
+                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsThree];
                     PlayerPrefs.SetInt("openlevelthree", instance.countLevelsThree);
                     PlayerPrefs.Save();
                     instance.countLevelsThree = PlayerPrefs.GetInt("openlevelthree");
@@ -297,7 +298,7 @@ public class GameManagers : MonoBehaviour
             case 4:
                 {
                     instance.countLevelsFour++;
-                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsOne];
+                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsFour];
                     PlayerPrefs.SetInt("openlevelfour", instance.countLevelsFour);
                     PlayerPrefs.Save();
                     instance.countLevelsFour = PlayerPrefs.GetInt("openlevelfour");
@@ -319,7 +320,7 @@ public class GameManagers : MonoBehaviour
             case 5:
                 {
                     instance.countLevelsFive++;
-                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsOne];
+                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsFive];
                     PlayerPrefs.SetInt("openlevelfive", instance.countLevelsFive);
                     PlayerPrefs.Save();
                     instance.countLevelsFive = PlayerPrefs.GetInt("openlevelfive");
@@ -341,7 +342,7 @@ public class GameManagers : MonoBehaviour
             case 6:
                 {
                     instance.countLevelsSix++;
-                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsOne];
+                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsSix];
                     PlayerPrefs.SetInt("openlevelsix", instance.countLevelsSix);
                     PlayerPrefs.Save();
                     instance.countLevelsSix = PlayerPrefs.GetInt("openlevelsix");
@@ -363,7 +364,7 @@ public class GameManagers : MonoBehaviour
             case 7:
                 {
                     instance.countLevelsSeven++;
-                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsOne];
+                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsSeven];
                     PlayerPrefs.SetInt("openlevelseven", instance.countLevelsSeven);
                     PlayerPrefs.Save();
                     instance.countLevelsSeven = PlayerPrefs.GetInt("openlevelseven");
@@ -385,7 +386,7 @@ public class GameManagers : MonoBehaviour
             case 8:
                 {
                     instance.countLevelsEight++;
-                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsOne];
+                    Background.GetComponent<SpriteRenderer>().sprite = sprites[instance.countLevelsEight];
                     PlayerPrefs.SetInt("openleveleight", instance.countLevelsEight);
                     PlayerPrefs.Save();
                     instance.countLevelsEight = PlayerPrefs.GetInt("openleveleight");
@@ -604,10 +605,10 @@ public class GameManagers : MonoBehaviour
         if (play)
         {
             timer += Time.deltaTime;
-            // The seconds are truncated before formatting. Minutes wrap past an hour and seconds
-            // are not zero-padded, so 65 seconds shows as "1:5".
+            // The seconds are truncated before formatting: whole minutes and two-digit seconds,
+            // so 65 seconds shows as "1:05".
             System.TimeSpan t = System.TimeSpan.FromSeconds((int)timer);
-            timeeer.text = t.Minutes.ToString() + ":" + t.Seconds.ToString();
+            timeeer.text = ((int)t.TotalMinutes).ToString() + ":" + t.Seconds.ToString("00");
         }
         
     }
