@@ -28,7 +28,6 @@ for (string line; !Host.Quit && (line = Console.ReadLine()) != null;)
 
 public static class Host
 {
-    public const string Help = "commands: chapter N, story, puzzle N, click FACE, press NAME [N], wait S";
     public static bool Quit;
     public static int Scene;
     public static Level_Machine Machine;
@@ -98,7 +97,7 @@ public static class Host
                 seconds = float.Parse(words[1], CultureInfo.InvariantCulture);
                 break;
             default:
-                return Help;
+                return "commands: chapter N, story, puzzle N, click FACE, press NAME [N], wait S";
         }
         for (int frame = 0; frame < seconds * 64; frame++)
         {

@@ -48,9 +48,9 @@ namespace FreeCell
             cells = Places(Cells);
             foundations = Places(Suits);
             moves.Clear();
-            count = Suits * (13 + Difficulty);
             var random = new System.Random(seed);
             List<int> deck = Enumerable.Range(0, Suits * 13).Where(face => face % 13 < 13 + Difficulty).OrderBy(face => random.Next()).ToList();
+            count = deck.Count;
             for (int n = 0; n < deck.Count; n++)
             {
                 Card card = Instantiate(cardPrefab, transform);
