@@ -24,10 +24,8 @@ public class GameManagers : MonoBehaviour
 
     [Header("End")]
     [SerializeField] bool endgame;
-    private Audio_Setting _audio_Setting;
     [Header("Menu")]
     [SerializeField] private GameObject[] menu;
-    int level;
     [SerializeField]
     private TextMeshProUGUI text;
     private int i;
@@ -103,8 +101,6 @@ public class GameManagers : MonoBehaviour
         audio = Audio_Setting.Instatnce;
 
         instance = SaveData.instance;
-        // level is copied here but the switch below reads instance.level directly.
-        level = instance.level;
         if (!endgame)
         {
             // Each chapter from 1 to 8 has its own cell, suit and stack counts. Only chapter 1
