@@ -28,7 +28,7 @@ public class GameManagers : MonoBehaviour
     [SerializeField] private GameObject[] menu;
     [SerializeField]
     private TextMeshProUGUI text;
-    private int i;
+    private int moveCount;
     private SaveData instance;
     private Audio_Setting audio;
     [Header("Help")]
@@ -402,7 +402,7 @@ public class GameManagers : MonoBehaviour
                 }
         }
         // Clears the move counter for the next deal.
-        i = 0;
+        moveCount = 0;
 
     }
 
@@ -413,20 +413,20 @@ public class GameManagers : MonoBehaviour
     private void OnEnable()
     {
         FreeCellBehavior.winner += OpenWin;
-        Card.action += Down;
+        Card.action += CountMove;
     }
     private void OnDisable()
     {
         FreeCellBehavior.winner -= OpenWin;
-        Card.action -= Down;
+        Card.action -= CountMove;
     }
     /// <summary>
     /// Runs on every Card.action event and shows the running move count.
     /// </summary>
-    private void Down()
+    private void CountMove()
     {
-        i++;
-        text.text = i.ToString();
+        moveCount++;
+        text.text = moveCount.ToString();
     }
     public void Help()
     {
