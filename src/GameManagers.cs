@@ -120,8 +120,7 @@ public class GameManagers : MonoBehaviour
                         FreeCellBehavior.Instance.StartCoroutine(FreeCellBehavior.Instance.NewGame(Random.Range(1, 20000)));
                         // The background index is the number of deals already won in this chapter.
                         // sprites must hold more entries than the largest saved count.
-                        int i = PlayerPrefs.GetInt("openlevelone");
-                        Background.GetComponent<SpriteRenderer>().sprite = sprites[i];
+                        Background.GetComponent<SpriteRenderer>().sprite = sprites[PlayerPrefs.GetInt("openlevelone")];
                         break;
                     }
                 case 2:
@@ -130,8 +129,7 @@ public class GameManagers : MonoBehaviour
                         FreeCellBehavior.Suits = 4;
                         FreeCellBehavior.Stacks = 11;
                         FreeCellBehavior.Instance.StartCoroutine(FreeCellBehavior.Instance.NewGame(Random.Range(1, 20000)));
-                        int i = PlayerPrefs.GetInt("openleveltwo");
-                        Background.GetComponent<SpriteRenderer>().sprite = sprites[i];
+                        Background.GetComponent<SpriteRenderer>().sprite = sprites[PlayerPrefs.GetInt("openleveltwo")];
                         break;
                     }
                 case 3:
@@ -140,8 +138,7 @@ public class GameManagers : MonoBehaviour
                         FreeCellBehavior.Suits = 4;
                         FreeCellBehavior.Stacks = 10;
                         FreeCellBehavior.Instance.StartCoroutine(FreeCellBehavior.Instance.NewGame(Random.Range(1, 20000)));
-                        int i = PlayerPrefs.GetInt("openlevelthree");
-                        Background.GetComponent<SpriteRenderer>().sprite = sprites[i];
+                        Background.GetComponent<SpriteRenderer>().sprite = sprites[PlayerPrefs.GetInt("openlevelthree")];
                         break;
                     }
                 case 4:
@@ -150,8 +147,7 @@ public class GameManagers : MonoBehaviour
                         FreeCellBehavior.Suits = 4;
                         FreeCellBehavior.Stacks = 9;
                         FreeCellBehavior.Instance.StartCoroutine(FreeCellBehavior.Instance.NewGame(Random.Range(1, 20000)));
-                        int i = PlayerPrefs.GetInt("openlevelfour");
-                        Background.GetComponent<SpriteRenderer>().sprite = sprites[i];
+                        Background.GetComponent<SpriteRenderer>().sprite = sprites[PlayerPrefs.GetInt("openlevelfour")];
                         break;
                     }
                 case 5:
@@ -160,8 +156,7 @@ public class GameManagers : MonoBehaviour
                         FreeCellBehavior.Suits = 4;
                         FreeCellBehavior.Stacks = 9;
                         FreeCellBehavior.Instance.StartCoroutine(FreeCellBehavior.Instance.NewGame(Random.Range(1, 20000)));
-                        int i = PlayerPrefs.GetInt("openlevelfive");
-                        Background.GetComponent<SpriteRenderer>().sprite = sprites[i];
+                        Background.GetComponent<SpriteRenderer>().sprite = sprites[PlayerPrefs.GetInt("openlevelfive")];
                         break;
                     }
                 case 6:
@@ -170,8 +165,7 @@ public class GameManagers : MonoBehaviour
                         FreeCellBehavior.Suits = 4;
                         FreeCellBehavior.Stacks = 8;
                         FreeCellBehavior.Instance.StartCoroutine(FreeCellBehavior.Instance.NewGame(Random.Range(1, 20000)));
-                        int i = PlayerPrefs.GetInt("openlevelsix");
-                        Background.GetComponent<SpriteRenderer>().sprite = sprites[i];
+                        Background.GetComponent<SpriteRenderer>().sprite = sprites[PlayerPrefs.GetInt("openlevelsix")];
                         break;
                     }
                 case 7:
@@ -180,8 +174,7 @@ public class GameManagers : MonoBehaviour
                         FreeCellBehavior.Suits = 4;
                         FreeCellBehavior.Stacks = 9;
                         FreeCellBehavior.Instance.StartCoroutine(FreeCellBehavior.Instance.NewGame(Random.Range(1, 20000)));
-                        int i = PlayerPrefs.GetInt("openlevelseven");
-                        Background.GetComponent<SpriteRenderer>().sprite = sprites[i];
+                        Background.GetComponent<SpriteRenderer>().sprite = sprites[PlayerPrefs.GetInt("openlevelseven")];
                         break;
                     }
                 case 8:
@@ -190,8 +183,7 @@ public class GameManagers : MonoBehaviour
                         FreeCellBehavior.Suits = 4;
                         FreeCellBehavior.Stacks = 8;
                         FreeCellBehavior.Instance.StartCoroutine(FreeCellBehavior.Instance.NewGame(Random.Range(1, 20000)));
-                        int i = PlayerPrefs.GetInt("openleveleight");
-                        Background.GetComponent<SpriteRenderer>().sprite = sprites[i];
+                        Background.GetComponent<SpriteRenderer>().sprite = sprites[PlayerPrefs.GetInt("openleveleight")];
                         break;
                     }
             }
