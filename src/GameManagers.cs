@@ -59,11 +59,11 @@ public class GameManagers : MonoBehaviour
         yield break;
     }
     /// <summary>
-    /// Exitgame, ExitGames and InGame wait 1.5 seconds so the "two" animation can finish before the
+    /// These three coroutines wait 1.5 seconds so the "two" animation can finish before the
     /// scene changes. Time.timeScale is reset to 1 because WaitForSeconds uses scaled time and a
     /// paused game would otherwise never leave.
     /// </summary>
-    private IEnumerator Exitgame()
+    private IEnumerator ExitToMainMenu()
     {
         anim.SetTrigger("two");
         yield return new WaitForSeconds(1.5f);
@@ -72,7 +72,7 @@ public class GameManagers : MonoBehaviour
         audio._source_Music.Play();
         SceneManager.LoadScene(1);
     }
-    private IEnumerator ExitGames()
+    private IEnumerator ExitToChapters()
     {
         anim.SetTrigger("two");
         yield return new WaitForSeconds(1.5f);
@@ -542,7 +542,7 @@ public class GameManagers : MonoBehaviour
             else if(indexer == 7)
             {
 
-                StartCoroutine(ExitGames());
+                StartCoroutine(ExitToChapters());
             }
             else
             {
@@ -564,7 +564,7 @@ public class GameManagers : MonoBehaviour
     {
         audio.Play_FX_Menu(0);
         Time.timeScale = 1f;
-        StartCoroutine(Exitgame());
+        StartCoroutine(ExitToMainMenu());
     }
 
     /// <summary>
