@@ -60,7 +60,7 @@ public class Level : MonoBehaviour
 			_level_UI.Animator_FadeOut.SetTrigger("Fade");
 			_audio_Setting.Play_Music_Sound(_scene_Machine.Music_Count, true, false);
 			//Creation of new level
-			_level_Field = Instantiate(_pref_level_Field, transform) as Level_Field;
+			_level_Field = Instantiate(_pref_level_Field, transform);
 			_level_Field.fallSpeed = _fall_Speed;
 			// Levels 20 to 49 use five colours. Every other level uses four.
 			if (_scene_Machine.Level < 20)
